@@ -1,0 +1,7 @@
+public enum GameState {
+	IDLE,
+	SPINNING,
+	SPINNING_FINISHED,
+	PAYTABLE,
+	MENU
+}
