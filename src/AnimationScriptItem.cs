@@ -37,6 +37,10 @@ public class AnimationScriptItem : AnimationScriptBase
             StopCoroutine("startBlinking");
             if (on) 
 			{
+				if(changeTextColor)
+				{
+					textComponent.color = offTextRGB;
+				}
 				if(image != null)
 				{
 					image.sprite = offDefault;

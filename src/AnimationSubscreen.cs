@@ -61,7 +61,7 @@ public class AnimationSubscreen : MonoBehaviour {
 		}
 		else
 		{
-			base.transform.DOLocalMove( defaultPosition, 0.15f, false).SetLoops(1).SetEase(Ease.Linear);
+			base.transform.DOMove( defaultPosition, 0.15f, false).SetLoops(1).SetEase(Ease.Linear);
 			
 		}
 		

@@ -38,7 +38,7 @@ public class AnimationWin : MonoBehaviour {
 		
 		transform.localScale = new Vector3(0, 0, 0);
 		leftGun.localPosition = new Vector3(-GameController.canvasSize.x/2 - 225, 26, 0);
-		rightGun.localPosition = new Vector3(GameController.canvasSize.y/2 + 225, 26, 0);
+		rightGun.localPosition = new Vector3(GameController.canvasSize.x/2 + 225, 26, 0);
 	}
 	
 	public void showWinGraphics()
@@ -90,11 +90,11 @@ public class AnimationWin : MonoBehaviour {
 		
 		yield return new WaitForSeconds(0.85f);
 		leftGun.DOLocalMoveX(-GameController.canvasSize.x/2 - 225, 0.5f);
-		rightGun.DOLocalMoveX(GameController.canvasSize.y/2 + 225, 0.5f);
+		rightGun.DOLocalMoveX(GameController.canvasSize.x/2 + 225, 0.5f);
 		yield return new WaitForSeconds(0.2f);
 		transform.DOScale(0, 0.5f).SetEase(Ease.InElastic).OnComplete(delegate {
 			this.leftGun.localPosition = new Vector3(-GameController.canvasSize.x/2 - 225, 26, 0);
-			this.rightGun.localPosition = new Vector3(GameController.canvasSize.y/2 + 225, 26, 0);
+			this.rightGun.localPosition = new Vector3(GameController.canvasSize.x/2 + 225, 26, 0);
 			this.gameObject.SetActive(false);
 			isAnimationWin = false;
 			

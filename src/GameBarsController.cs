@@ -259,10 +259,11 @@ public class GameBarsController : MonoBehaviour {
         GameController.startSpinTime = Time.time;
         GameController.changeGameState(GameState.SPINNING);
 
-        StopCoroutine(spiningTest()); //affects controller during pause could have stayed, so need to stop it first
+        StopCoroutine("spiningTest"); //affects controller during pause could have stayed, so need to stop it first
+        StopCoroutine("moveItemsOnTop");
 
         StartCoroutine("moveItemsOnTop");
-        StartCoroutine(spiningTest()); //spin the bar type shit
+        StartCoroutine("spiningTest"); //spin the bar type shit
 
         StartCoroutine(LineButtonsAnimation());
     }
@@ -600,11 +601,11 @@ public class GameBarsController : MonoBehaviour {
                     timeSpinning = Time.time - GameController.wholePauseTime - GameController.startSpinTime;
 
                     if (timeSpinning < SEC_TO_FULL_SPEED && currentSpeed[reel] < MAXIMUM_SPEED) {
-                        currentSpeed[reel] = getChangeOverTime(true, currentSpeed[reel], SEC_TO_FULL_SPEED, timeSpinning, Time.fixedDeltaTime, 0, MAXIMUM_SPEED, 1);
+                        currentSpeed[reel] = getChangeOverTime(true, currentSpeed[reel], SEC_TO_FULL_SPEED, timeSpinning, Time.deltaTime, 0, MAXIMUM_SPEED, 1);
                     }
                     if (timeSpinning >= SEC_AT_FULL_SPEED + reel * SEC_DIFF_BETWEEN_BARS) {
                         if (currentSpeed[reel] > MINIMUM_SPEED) {
-                            currentSpeed[reel] = getChangeOverTime(false, currentSpeed[reel], SEC_TO_LOW_SPEED + reel * SEC_DIFF_BETWEEN_BARS, timeSpinning, Time.fixedDeltaTime, 0, MINIMUM_SPEED, 1);
+                            currentSpeed[reel] = getChangeOverTime(false, currentSpeed[reel], SEC_TO_LOW_SPEED + reel * SEC_DIFF_BETWEEN_BARS, timeSpinning, Time.deltaTime, 0, MINIMUM_SPEED, 1);
                         }
                         if (timeSpinning >= SEC_TO_LOW_SPEED + reel*SEC_DIFF_BETWEEN_BARS) {
                             if (!stopSpin[reel]) {
@@ -628,7 +629,7 @@ public class GameBarsController : MonoBehaviour {
                             targetPositionVector.x = tempRectTransform.anchoredPosition.x;
                             targetPositionVector.y = tempRectTransform.anchoredPosition.y - B_HEIGHT_THIRD;
 
-                            tempRectTransform.anchoredPosition = SuperSmoothLerp(tempRectTransform.anchoredPosition, tempRectTransform.anchoredPosition, targetPositionVector, Time.fixedDeltaTime, currentSpeed[reel]);
+                            tempRectTransform.anchoredPosition = SuperSmoothLerp(tempRectTransform.anchoredPosition, tempRectTransform.anchoredPosition, targetPositionVector, Time.deltaTime, currentSpeed[reel]);
                         }
                     }
                 }
@@ -922,7 +923,7 @@ public class GameBarsController : MonoBehaviour {
             yield return new WaitForSeconds(0.1f);
         }
 
-        while (!bounced[2]) {
+        while (!bounced[getLastBarID()]) {
             currPointer = (currPointer == 0) ? 1 : 0;
             for (int i = 0; i < 9; i++) {
                 lineButtonOn(i, i % 2 == currPointer, true);

@@ -33,6 +33,7 @@ public class GameTests {
 		bars.spinSound.Pause();
 		bars.startSpinning();
 		Engine.run(1);
+		var step = reelStep();
 		Assert.Equal(GameState.SPINNING, GameController.currentState);
 		Assert.True(bars.spinSound.isPlaying);
 		Assert.False(onRows(0));
@@ -43,6 +44,23 @@ public class GameTests {
 		Assert.Equal(GameState.SPINNING_FINISHED, GameController.currentState);
 		Assert.True(onRows(1) && onRows(2));
 		Assert.All(scene.triggers, trigger => Assert.False(trigger.triggered));
+
+		// spun again mid-spin, the reels run as fast as from a stop
+		bars.startSpinning();
+		Engine.run(0.5f);
+		bars.startSpinning();
+		Engine.run(1);
+		Assert.Equal(step, reelStep(), 3);
+		Engine.run(8);
+		// with the third reel held, the spin ends on the second, and no loop of a spin is left running
+		GameController.holdStates[2] = true;
+		try {
+			spinToEnd();
+		} finally {
+			GameController.holdStates[2] = false;
+		}
+		Engine.run(1);
+		Assert.Single(bars.coroutines);
 	}
 
 	[Theory]
@@ -212,6 +230,20 @@ public class GameTests {
 		var window = scene.menuWindow;
 		var dialog = window.GetComponent<AnimationSubscreen>();
 		var before = GameController.currentState;
+		game.transform.localPosition = new Vector3(0, 960, 0); // the canvas away from the world's origin
+		try {
+			game.onShowSubmenu(window);
+			Engine.run(0.5f);
+			dialog.HideDialog();
+			Engine.run(0.2f);
+			Assert.Equal(-1080, window.transform.localPosition.x);
+			Assert.Equal(0, window.transform.localPosition.y);
+			Assert.False(dialog.background.gameObject.activeSelf);
+			dialog.HidePaylines();
+			Engine.run(0.2f);
+		} finally {
+			game.transform.localPosition = new Vector3(0, 0, 0);
+		}
 		game.onShowSubmenu(window);
 		Assert.Equal(GameState.MENU, GameController.currentState);
 		Assert.True(dialog.background.gameObject.activeSelf);
@@ -298,6 +330,13 @@ public class GameTests {
 
 	bool onRows(int reel) {
 		return items(reel).All(item => item.anchoredPosition.y % GameScene.ROW == 0);
+	}
+
+	// how far the first reel moves down in a frame
+	float reelStep() {
+		var before = items(0).Select(item => item.anchoredPosition.y).ToList();
+		Engine.run(Engine.STEP);
+		return before.Zip(items(0), (y, item) => y - item.anchoredPosition.y).Max();
 	}
 
 	List<float> positions() {
