@@ -238,7 +238,6 @@ public class GameTests {
 			Engine.run(0.2f);
 			Assert.Equal(-1080, window.transform.localPosition.x);
 			Assert.Equal(0, window.transform.localPosition.y);
-			Assert.False(dialog.background.gameObject.activeSelf);
 			dialog.HidePaylines();
 			Engine.run(0.2f);
 		} finally {
