@@ -17,7 +17,7 @@ public class GameBarsController : MonoBehaviour {
     private TriggerScript[] triggerScript;
 
     //data
-    private float[] B_REFPOINT_X = new float[3];
+    private float[] B_REFPOINT_X = new float[NUM_OF_BARS];
     private float B_WIDTH, B_HEIGHT, B_WIDTH_THIRD, B_HEIGHT_THIRD, B_REFPOINT_Y;
     private int NUM_OF_LOADED_ITEMS;
     private const int NUM_OF_GENERATED_ITEMS = 5; //cant be less than 5
@@ -45,7 +45,7 @@ public class GameBarsController : MonoBehaviour {
 
     //state holder array - main state could be merged with one of these
     //each index represents one bar
-    public static bool[] stopSpin = new bool[3]; //i used stop spin but it doesnt have to work that way, 
+    public static bool[] stopSpin = new bool[NUM_OF_BARS]; //i used stop spin but it doesnt have to work that way, 
                                                  //but stop cant be working with just start, so i modified it
 
     public bool BONUS_GAME = false;
@@ -81,8 +81,8 @@ public class GameBarsController : MonoBehaviour {
 
     private bool bounceCompleted;
 
-    private bool[] skipCycle = new bool[3];
-    private bool[] bounced = new bool[3];
+    private bool[] skipCycle = new bool[NUM_OF_BARS];
+    private bool[] bounced = new bool[NUM_OF_BARS];
 
     Coroutine hidePaylinesCoroutine;
 
@@ -128,7 +128,7 @@ public class GameBarsController : MonoBehaviour {
 
     private void initBar() {
         //populate players with items
-        for (int reel = 0; reel < 3; reel++) {
+        for (int reel = 0; reel < NUM_OF_BARS; reel++) {
             var x = B_REFPOINT_X[reel];
             var y = B_REFPOINT_Y-B_HEIGHT_THIRD;
             refillSingleBar(reel, x, y, NUM_OF_GENERATED_ITEMS);
@@ -347,7 +347,7 @@ public class GameBarsController : MonoBehaviour {
         var scatterCount = 0;
 
         //count animations
-        for (int i = 0; i < 3; i++) {
+        for (int i = 0; i < NUM_OF_BARS; i++) {
             for (int j = 0; j < 3; j++) {
                 anim = bar[i][j];
                 if (anim.GetComponent<ItemDefinition>().type == ItemDefinition.ItemType.SCATTER) {
@@ -391,7 +391,7 @@ public class GameBarsController : MonoBehaviour {
         var scatterCount = 0;
 
         //count animations
-        for (int i = 0; i < 3; i++) {
+        for (int i = 0; i < NUM_OF_BARS; i++) {
             for (int j = 0; j < 3; j++) {
                 anim = bar[i][j];
                 if (anim.GetComponent<ItemDefinition>().type == ItemDefinition.ItemType.CHEST) {
@@ -532,7 +532,7 @@ public class GameBarsController : MonoBehaviour {
     }
 
     public void stopAllItemAnimations() {
-        for (int i = 0; i < 3; i++) {
+        for (int i = 0; i < NUM_OF_BARS; i++) {
             for (int j = 0; j < 3; j++) {
                 bar[i][j].GetComponent<AnimationScriptItem>().stopAnimation();
             }
@@ -595,7 +595,7 @@ public class GameBarsController : MonoBehaviour {
                     wasPaused = false;
                     spinSound.Play();
                 }
-                for (int reel = 0; reel < 3; reel++) {
+                for (int reel = 0; reel < NUM_OF_BARS; reel++) {
 
                     //speed calculation based on time
                     timeSpinning = Time.time - GameController.wholePauseTime - GameController.startSpinTime;
@@ -642,7 +642,7 @@ public class GameBarsController : MonoBehaviour {
         while(true) {
             if (GameController.currentState == GameState.SPINNING) {
                 //refill bar down, ASSUMING THAT SPEED AND POSITIONS (AFTER MOVING UP) ARE EQUAL
-                for (int reel = 0; reel < 3; reel++) {
+                for (int reel = 0; reel < NUM_OF_BARS; reel++) {
                     var tempRectTransform = bar[reel][0].GetComponent<RectTransform>();
                     var moveOnTopPosition = tempRectTransform.anchoredPosition;
 
