@@ -173,7 +173,7 @@ public class GameBarsController : MonoBehaviour {
             temp.SetParent(spinItemsContainer[barID].transform, false);
 
             temp.transform.localScale = new Vector3(1, 1, 1);
-            temp.GetComponent<RectTransform>().anchoredPosition = new Vector2(xPos, tempYPos);
+            temp.anchoredPosition = new Vector2(xPos, tempYPos);
             tempYPos += B_HEIGHT_THIRD;
 
             bar[barID].Add(temp);
@@ -548,7 +548,6 @@ public class GameBarsController : MonoBehaviour {
     //adjusting speed to match the limits over the time its changing
     private float getChangeOverTime(bool addToValue, float valueToChange, float expectedDuration, float currentDuration, float frameTime, float adjustValueRange, float topOrBottomLimit, float changeMultiplicator) {
         float valueToDeterminateSpeed = addToValue ? topOrBottomLimit - valueToChange : valueToChange + adjustValueRange;
-        var roundsLeftToGo = (expectedDuration / changeMultiplicator) - currentDuration;
         
         if ((expectedDuration / changeMultiplicator) - currentDuration <= 0) {
             return topOrBottomLimit;
@@ -616,8 +615,8 @@ public class GameBarsController : MonoBehaviour {
 
                     if (!GameController.holdStates[reel] && !skipCycle[reel]) {
 
-                        for (var i = 0; i < bar[reel].Count - 0; i++) {
-                            tempRectTransform = bar[reel][i].GetComponent<RectTransform>();
+                        for (var i = 0; i < bar[reel].Count; i++) {
+                            tempRectTransform = bar[reel][i];
 
                             if (stopSpin[reel] && triggerScript[reel].triggered) {
                                 GameController.canPause = false;
@@ -643,11 +642,11 @@ public class GameBarsController : MonoBehaviour {
             if (GameController.currentState == GameState.SPINNING) {
                 //refill bar down, ASSUMING THAT SPEED AND POSITIONS (AFTER MOVING UP) ARE EQUAL
                 for (int reel = 0; reel < NUM_OF_BARS; reel++) {
-                    var tempRectTransform = bar[reel][0].GetComponent<RectTransform>();
+                    var tempRectTransform = bar[reel][0];
                     var moveOnTopPosition = tempRectTransform.anchoredPosition;
 
                     if (tempRectTransform.anchoredPosition.y <= B_REFPOINT_Y-B_HEIGHT/2-I_HEIGHT) { //was I_HEIGHT/2, but the bubon shining moved 
-                        moveOnTopPosition.y = bar[reel][bar[reel].Count - 1].GetComponent<RectTransform>().anchoredPosition.y + B_HEIGHT_THIRD;
+                        moveOnTopPosition.y = bar[reel][bar[reel].Count - 1].anchoredPosition.y + B_HEIGHT_THIRD;
                         tempRectTransform.anchoredPosition = moveOnTopPosition;
                         bar[reel][0] = getRandomItemType(bar[reel][0], reel);
 
@@ -664,7 +663,7 @@ public class GameBarsController : MonoBehaviour {
         moveOnTopPosition = tempRectTransform.anchoredPosition;
 
         if (force || tempRectTransform.anchoredPosition.y <= B_REFPOINT_Y - B_HEIGHT / 2 - I_HEIGHT) { //was I_HEIGHT/2, but the shining bubon moved it slightly below
-            moveOnTopPosition.y = bar[i][bar[i].Count - 1].GetComponent<RectTransform>().anchoredPosition.y + B_HEIGHT_THIRD;
+            moveOnTopPosition.y = bar[i][bar[i].Count - 1].anchoredPosition.y + B_HEIGHT_THIRD;
             tempRectTransform.anchoredPosition = moveOnTopPosition;
             bar[i][0] = getRandomItemType(bar[i][0], i);
 
@@ -703,7 +702,7 @@ public class GameBarsController : MonoBehaviour {
         List<RectTransform> tempBar = new List<RectTransform>();
        
         for(int j = 0; j < bar[i].Count; j++) {
-            tempBar.Add(bar[i][j].GetComponent<RectTransform>());
+            tempBar.Add(bar[i][j]);
         }
       
         moveItemOnTop(i, true); //move at the end only in the bounce test
@@ -722,16 +721,14 @@ public class GameBarsController : MonoBehaviour {
 
     private void bounceTestBack(int i) {
         for (int j = 0; j < bar[i].Count; j++) {
-            var temp = bar[i][j].GetComponent<RectTransform>();
-
             if (j == bar[i].Count - 1 && i == getLastBarID()) {//this is last bar
-                bar[i][j].GetComponent<RectTransform>().DOLocalMoveY(B_REFPOINT_Y - B_HEIGHT_THIRD + (j * B_HEIGHT_THIRD), 0.5f).SetEase(Ease.OutBounce).SetLoops(1).OnComplete(() => {
+                bar[i][j].DOLocalMoveY(B_REFPOINT_Y - B_HEIGHT_THIRD + (j * B_HEIGHT_THIRD), 0.5f).SetEase(Ease.OutBounce).SetLoops(1).OnComplete(() => {
                     bounceCompleted = true;
                     GameController.changeGameState(GameState.SPINNING_FINISHED);
                 } );
             }
             else { //handles the offset correctly
-                bar[i][j].GetComponent<RectTransform>().DOLocalMoveY(B_REFPOINT_Y - B_HEIGHT_THIRD + (j * B_HEIGHT_THIRD), 0.5f).SetEase(Ease.OutBounce).SetLoops(1);
+                bar[i][j].DOLocalMoveY(B_REFPOINT_Y - B_HEIGHT_THIRD + (j * B_HEIGHT_THIRD), 0.5f).SetEase(Ease.OutBounce).SetLoops(1);
             }
             
         }
