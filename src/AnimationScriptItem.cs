@@ -5,10 +5,6 @@ using UnityEngine.UI;
 public class AnimationScriptItem : AnimationScriptBase 
 {
 
-	public AnimationScriptItem()
-	{
-	}
-
 	// Use this for initialization
     public override void Start () 
 	{

@@ -26,7 +26,7 @@ public class AnimationSubscreen : MonoBehaviour {
             });
 		}
 
-		base.transform.DOMove( defaultPosition, 0.1f, false).SetLoops(1).SetEase(Ease.Linear).OnComplete(delegate {
+		transform.DOMove( defaultPosition, 0.1f, false).SetLoops(1).SetEase(Ease.Linear).OnComplete(delegate {
 			if(!doNotChangeBg)
 			{
 				GameController.Game.onHideSubmenu();
@@ -45,7 +45,7 @@ public class AnimationSubscreen : MonoBehaviour {
 			transform.DOScaleY(0.02f, 0f);
 		}
 		transform.DOMove( position, 0.2f, false).SetLoops(1).SetEase(Ease.Linear).OnComplete (delegate {
-			gameObject.transform.GetComponent<RectTransform>().position = defaultPosition;
+			transform.position = defaultPosition;
 			
 			ShowDialog(); //ustawia pozniej
 		});
@@ -56,12 +56,12 @@ public class AnimationSubscreen : MonoBehaviour {
 		if(fadeEffect)
 		{
 			transform.DOScaleY(0.02f, 0.15f).OnComplete (delegate {
-				base.transform.DOMove( defaultPosition, 0.15f, false).SetLoops(1).SetEase(Ease.Linear);
+				transform.DOMove( defaultPosition, 0.15f, false).SetLoops(1).SetEase(Ease.Linear);
 			});
 		}
 		else
 		{
-			base.transform.DOMove( defaultPosition, 0.15f, false).SetLoops(1).SetEase(Ease.Linear);
+			transform.DOMove( defaultPosition, 0.15f, false).SetLoops(1).SetEase(Ease.Linear);
 			
 		}
 		
@@ -78,9 +78,9 @@ public class AnimationSubscreen : MonoBehaviour {
 			transform.DOScaleY(0.02f, 0f);
 		}
 		
-		defaultPosition = gameObject.transform.GetComponent<RectTransform>().position;
+		defaultPosition = transform.position;
 		
-		base.transform.DOLocalMove( new Vector3(0f, 0f, 0f), 0.25f, false).SetLoops(1).SetEase(Ease.Linear).SetDelay(0.03f).SetEase(Ease.OutBack).OnComplete(delegate {
+		transform.DOLocalMove( new Vector3(0f, 0f, 0f), 0.25f, false).SetLoops(1).SetEase(Ease.Linear).SetDelay(0.03f).SetEase(Ease.OutBack).OnComplete(delegate {
 			
 			if(fadeEffect)
 			{

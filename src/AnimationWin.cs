@@ -93,9 +93,9 @@ public class AnimationWin : MonoBehaviour {
 		rightGun.DOLocalMoveX(GameController.canvasSize.x/2 + 225, 0.5f);
 		yield return new WaitForSeconds(0.2f);
 		transform.DOScale(0, 0.5f).SetEase(Ease.InElastic).OnComplete(delegate {
-			this.leftGun.localPosition = new Vector3(-GameController.canvasSize.x/2 - 225, 26, 0);
-			this.rightGun.localPosition = new Vector3(GameController.canvasSize.x/2 + 225, 26, 0);
-			this.gameObject.SetActive(false);
+			leftGun.localPosition = new Vector3(-GameController.canvasSize.x/2 - 225, 26, 0);
+			rightGun.localPosition = new Vector3(GameController.canvasSize.x/2 + 225, 26, 0);
+			gameObject.SetActive(false);
 			isAnimationWin = false;
 			
 			GameController.Game.paytableButton.GetComponent<AnimationScriptButton>().setOffState();
