@@ -388,27 +388,27 @@ public class GameBarsController : MonoBehaviour {
 
         Transform anim;
         List<AnimationScriptItem> animations = new List<AnimationScriptItem>();
-        var scatterCount = 0;
+        var chestCount = 0;
 
         //count animations
         for (int i = 0; i < NUM_OF_BARS; i++) {
             for (int j = 0; j < 3; j++) {
                 anim = bar[i][j];
                 if (anim.GetComponent<ItemDefinition>().type == ItemDefinition.ItemType.CHEST) {
-                    scatterCount++;
+                    chestCount++;
                     animations.Add(anim.GetComponent<AnimationScriptItem>());
                 }
             }
         }
 
         //start animations
-        if (scatterCount >= 2) {
+        if (chestCount >= 2) {
             foreach (AnimationScriptItem aAnimation in animations) {
                 aAnimation.startAnimation();
                 StartCoroutine(scaleAnimation(aAnimation.transform));
             }
         }
-        if (scatterCount >= 2) {
+        if (chestCount >= 2) {
             BONUS_GAME = true;
         }
     }
